@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Resto.Front.Api;
+using LormeDor.Common.Cache;
+using LormeDor.Front.Plugin.Kitchen.Models;
+
+namespace LormeDor.Front.Plugin.Kitchen
+{
+    public class ActToCheckCache
+    {
+        private const string fileName = "ActCache.json";
+        private readonly string _cacheFilePath = Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(),
+            fileName);
+
+        public SerializableCache<ActCodeCache> Instanse { get; set; }
+
+
+        public ActToCheckCache()
+        {
+            try
+            {
+                Instanse = new SerializableCache<ActCodeCache>(_cacheFilePath);
+            }
+            catch (Exception e)
+            {
+                PluginContext.Log.Error($"{e}");
+            }
+        }
+
+
+        public void CheckAndAdd(ActCodeCache number, Guid guid)
+        {
+            try
+            {
+                Instanse.AddOrUpdate(guid, number);
+            }
+            catch (Exception e)
+            {
+                PluginContext.Log.Error($"{e}");
+            }
+        }
+
+
+        public void DeleteAct()
+        {
+            Instanse.Clear();
+        }
+    }
+}

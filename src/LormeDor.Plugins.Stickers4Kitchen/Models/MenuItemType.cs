@@ -1,0 +1,8 @@
+namespace LormeDor.Plugins.Stickers4Kitchen.Models
+{
+    public enum MenuItemType
+    {
+        Product,
+        ProductGroup
+    }
+}
