@@ -29,7 +29,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
             foreach (var product in _hierarchicalMenu.Products.Where(CanBeProductShowInMenuHierarchy))
             {
                 _menuItems.Add(new(product.Id, product.Name, MenuItemType.Product,
-                            IsWeightProduct: IsWeightProduct(product)));
+                            isWeightProduct: IsWeightProduct(product)));
             }
 
             return _menuItems;

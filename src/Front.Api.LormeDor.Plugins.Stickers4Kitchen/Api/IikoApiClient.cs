@@ -17,15 +17,15 @@ using Properties = LormeDor.Plugins.Stickers4Kitchen.Properties;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.Api
 {
-    public class IikoApiClient
+    public class ApiClient
     {
-        private static IikoApiClient _instance;
+        private static ApiClient _instance;
 
         private readonly HttpClient _client;
         private readonly HttpClientHandler _clientHandler;
         private string _authorizationKey;
         
-        private IikoApiClient()
+        private ApiClient()
         {
             _clientHandler = new HttpClientHandler();
             _client = new HttpClient(_clientHandler)
@@ -34,9 +34,9 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             };
         }
 
-        public static IikoApiClient Instance
+        public static ApiClient Instance
         {
-            get => _instance ?? (_instance = new IikoApiClient());
+            get => _instance ?? (_instance = new ApiClient());
             set => _instance = value;
         }
         
@@ -72,7 +72,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             }
             catch (AggregateException e)
             {
-                if (Stickers4KitchenPlugin.IsOfflineMode || e.CheckErrorConnect() == false)
+                if (Stickers4KitchenPlugin.IsOfflineMode || e.IsNetworkError() == false)
                     return;
 
                 Stickers4KitchenPlugin.IsOfflineMode = true;
@@ -108,7 +108,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             }
             catch (AggregateException e)
             {
-                if (Stickers4KitchenPlugin.IsOfflineMode || e.CheckErrorConnect() == false)
+                if (Stickers4KitchenPlugin.IsOfflineMode || e.IsNetworkError() == false)
                     return;
 
                 Stickers4KitchenPlugin.IsOfflineMode = true;
@@ -288,6 +288,34 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
                 }
                 
                 return result;
+            }
+            catch (Exception e)
+            {
+                PluginContext.Log.Error($"{e}");
+                Logout();
+                return null;
+            }
+        }
+
+        public CorporateItemDtoes GetStores()
+        {
+            try
+            {
+                PluginContext.Log.Info("Getting stores");
+                var serializer = new XmlSerializer(typeof(CorporateItemDtoes));
+                Authorize();
+                var response = _client.GetAsync($"resto/api/corporation/stores?key={_authorizationKey}").Result;
+
+                if (response.IsSuccessStatusCode == false)
+                {
+                    throw new IikoApiClientException(
+                        $"Unable GetStores: '{response.StatusCode}'; Reason: {response.ReasonPhrase};");
+                }
+
+                var stream = response.Content.ReadAsStreamAsync().Result;
+                Logout();
+
+                return (CorporateItemDtoes)serializer.Deserialize(stream);
             }
             catch (Exception e)
             {

@@ -38,7 +38,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
         /// <summary>
         /// Получение ZPL-кода для данных из весов
         /// </summary>
-        public static string GetActLabel(IProduct product, decimal? weight)
+        public static string GetActLabel(IProduct product, decimal? weight = null)
         {
             var startVerticalIndex = 310;
             int stringCount;

@@ -52,43 +52,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                     if (actState == ActState.Saved)
                     {
                         foreach (var product in DB.ActsToSendColl.CheckAct(new Guid(docNumber)).Products)
-                        {
-                            var nameBox = new TextBox
-                            {
-                                IsReadOnly = true,
-                                Text = PluginContext.Operations.GetProductById(Guid.Parse(product.ProductId)).Name,
-                                Margin = new Thickness(0, 0, -68, 0),
-                                Uid = product.ProductId,
-                                TabIndex = _index,
-                                FontSize = 15,
-                                TextWrapping = TextWrapping.Wrap
-                            };
-                            var countButton = new Button
-                            {
-                                Content = product.Count.ToString(),
-                                Margin = new Thickness(68, 0, -43, 0),
-                                TabIndex = _index,
-                                Tag = product.IsWeightProduct,
-                                Background = Brushes.White,
-                                FontSize = 15
-                            };
-                            var deleteButton = new Button
-                            {
-                                Content = "❌",
-                                Margin = new Thickness(43, 0, 0, 0),
-                                TabIndex = _index,
-                                Background = Brushes.White,
-                                Uid = product.ProductId,
-                                FontSize = 15
-                            };
-                            deleteButton.Click += BtnDeleteClick;
-                            countButton.Click += BtnAddCountClick;
-                            _index++;
-
-                            stack.Children.Add(nameBox);
-                            stack.Children.Add(countButton);
-                            stack.Children.Add(deleteButton);
-                        }
+                            AddRow(product.ProductId, PluginContext.Operations.GetProductById(Guid.Parse(product.ProductId)).Name,
+                                product.Count.ToString(), product.IsWeightProduct);
                     }
                 }
                 else
@@ -373,6 +338,97 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
             {
                 PluginContext.Log.Error($"{ex}");
             }
+        }
+
+        private void AddRow(string productId, string name, string count, bool isWeightProduct)
+        {
+            var nameBox = new TextBox
+            {
+                IsReadOnly = true,
+                Text = name,
+                Margin = new Thickness(0, 0, -68, 0),
+                Uid = productId,
+                TabIndex = _index,
+                FontSize = 15,
+                TextWrapping = TextWrapping.Wrap
+            };
+            var countButton = new Button
+            {
+                Content = count,
+                Margin = new Thickness(68, 0, -43, 0),
+                TabIndex = _index,
+                Tag = isWeightProduct,
+                Background = Brushes.White,
+                FontSize = 15
+            };
+            var deleteButton = new Button
+            {
+                Content = "❌",
+                Margin = new Thickness(43, 0, 0, 0),
+                TabIndex = _index,
+                Background = Brushes.White,
+                Uid = productId,
+                FontSize = 15
+            };
+            deleteButton.Click += BtnDeleteClick;
+            countButton.Click += BtnAddCountClick;
+            _index++;
+
+            stack.Children.Add(nameBox);
+            stack.Children.Add(countButton);
+            stack.Children.Add(deleteButton);
+        }
+
+        private void BtnAddClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var menuItem = (MenuItem)((Button)e.OriginalSource).Tag;
+                if (menuItem.Type == MenuItemType.ProductGroup)
+                {
+                    var group = PluginContext.Operations.GetProductGroupById(menuItem.Id);
+                    var children = PluginContext.Operations.GetChildGroupsByProductGroup(group)
+                        .Where(MenuHandler.CanBeShowGroupInMenuHierarchy)
+                        .Select(g => new MenuItem(g.Id, g.Name, MenuItemType.ProductGroup, group.Id))
+                        .Concat(PluginContext.Operations.GetChildProductsByProductGroup(group)
+                            .Where(MenuHandler.CanBeProductShowInMenuHierarchy)
+                            .Select(p => new MenuItem(p.Id, p.Name, MenuItemType.Product, group.Id, MenuHandler.IsWeightProduct(p))))
+                        .ToList();
+                    _menuItems.AddRange(children.Where(IsNotInMenu).ToList());
+
+                    foreach (var button in _allButtons)
+                        productGrid.Children.Remove(button);
+
+                    GenerateButtons(children);
+                    BackButton.IsEnabled = true;
+                    BackButton.Foreground = Brushes.Black;
+                    return;
+                }
+
+                var product = PluginContext.Operations.GetProductById(menuItem.Id);
+                var isWeightProduct = MenuHandler.IsWeightProduct(product);
+                var count = isWeightProduct ? ShowWeightInputForm() : "1";
+                if (count != null)
+                    AddRow(product.Id.ToString(), product.Name, count, isWeightProduct);
+            }
+            catch (Exception ex)
+            {
+                PluginContext.Log.Error(ex.ToString());
+            }
+        }
+
+        private void BtnAddCountClick(object sender, RoutedEventArgs e)
+        {
+            var countButton = (Button)e.OriginalSource;
+            if ((bool)countButton.Tag)
+            {
+                var weight = ShowWeightInputForm();
+                if (weight != null)
+                    countButton.Content = weight;
+                return;
+            }
+
+            countButton.Content = (ConvertNumberToCurrentLocale(countButton.Content.ToString()) + 1).ToString();
         }
 
         private void BtnDeleteClick(object sender, RoutedEventArgs e)
