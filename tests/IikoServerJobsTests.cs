@@ -66,12 +66,15 @@ namespace Stickers4Kitchen.Tests
             var refused = new NotSendedAct(Guid.NewGuid().ToString(), Document(TestHost.Compote), Document(TestHost.Compote).Items.Item);
             NotSendedActsColl.AddOrUpdate(sent);
             NotSendedActsColl.AddOrUpdate(refused);
+            WithServerDown(() => ApiClient.Instance.Ping());
+            PluginContext.Operations.Messages.Clear();
 
             SendActsTimer.TryUnloadQueueDocs();
 
             Assert.Equal(new[] { refused.CacheGuid }, NotSendedActsColl.GetAll().Select(a => a.CacheGuid));
             Assert.True(ActsToCheckColl.Contains(Guid.Parse(sent.CacheGuid)));
             Assert.False(ActsToCheckColl.Contains(Guid.Parse(refused.CacheGuid)));
+            Assert.Contains(PluginContext.Operations.Messages, m => m.StartsWith("Плагин перешел в онлайн режим"));
         }
 
         [Fact]

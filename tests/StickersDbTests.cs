@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LormeDor.Plugins.Stickers4Kitchen.DB;
+using LormeDor.Plugins.Stickers4Kitchen.Handlers;
+using LormeDor.Plugins.Stickers4Kitchen.Labels;
 using LormeDor.Plugins.Stickers4Kitchen.Models;
 using Xunit;
 
@@ -29,6 +32,48 @@ namespace Stickers4Kitchen.Tests
                 Assert.Equal(TestHost.Soup.Id.ToString(), product.ProductId);
                 Assert.Equal(1.5m, product.Count);
                 Assert.True(product.IsWeightProduct);
+            }
+        }
+
+        [Fact]
+        public void ChosenLabelSizeIsKeptInDatabase()
+        {
+            using (TestHost.OpenDb())
+            {
+                new LabelSizeHanlder();
+                Assert.Equal((120, 60), LabelSizeHanlder.LableSize);
+                new LabelSizeHanlder(new LabelSize(210, 60));
+            }
+
+            LabelSizeHanlder.LableSize = (0, 0);
+            using (TestHost.OpenDb())
+            {
+                new LabelSizeHanlder();
+                Assert.Equal((210, 60), LabelSizeHanlder.LableSize);
+            }
+        }
+
+        [Fact]
+        public void SessionCloseDeletesOnlyActsThatGotDocumentNumber()
+        {
+            using (TestHost.OpenDb())
+            {
+                ActsToSendColl.Clear();
+                var sent = Guid.NewGuid();
+                var unsent = Guid.NewGuid();
+                foreach (var guid in new[] { sent, unsent })
+                {
+                    ActsToSendColl.CheckAndAdd(new NewActCache
+                    {
+                        GuidCache = guid.ToString(),
+                        Products = new List<Product> { new Product { ProductId = TestHost.Soup.Id.ToString(), Count = 1 } }
+                    }, guid);
+                }
+                ActsToCheckColl.CheckAndAdd(new ActCodeCache { Code = "7", GuidCache = sent.ToString() }, sent);
+
+                ActsToSendColl.DeleteSendAct();
+
+                Assert.Equal(new[] { unsent.ToString() }, ActsToSendColl.GetAll().Select(a => a.GuidCache));
             }
         }
     }

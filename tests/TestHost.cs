@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using LormeDor.Plugins.Stickers4Kitchen;
 using LormeDor.Plugins.Stickers4Kitchen.DB;
 using LormeDor.Plugins.Stickers4Kitchen.Properties;
 using Resto.Front.Api;
@@ -60,6 +61,11 @@ namespace Stickers4Kitchen.Tests
             Server.Start();
         }
 
+        private static readonly Lazy<Printer> KitchenPrinter = new Lazy<Printer>(() => new Printer());
+
         internal static StickersDb OpenDb() => new StickersDb();
+
+        // Плагин подключает принтеры один раз, при запуске.
+        internal static void ConnectPrinters() => _ = KitchenPrinter.Value;
     }
 }

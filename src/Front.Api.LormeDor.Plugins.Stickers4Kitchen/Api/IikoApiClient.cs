@@ -76,6 +76,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
                     return;
 
                 Stickers4KitchenPlugin.IsOfflineMode = true;
+                Stickers4KitchenPlugin.ConnectFailed = true;
 
                 PluginContext.Operations.AddErrorMessage(
                     "Нет связи с сервером. Проверьте подключение к интернету. Плагин работает в оффлайн режиме.",
@@ -112,6 +113,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
                     return;
 
                 Stickers4KitchenPlugin.IsOfflineMode = true;
+                Stickers4KitchenPlugin.ConnectFailed = true;
 
                 PluginContext.Operations.AddErrorMessage(
                     "Нет связи с сервером. Проверьте подключение к интернету. Плагин работает в оффлайн режиме.",

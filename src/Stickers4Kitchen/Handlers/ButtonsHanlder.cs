@@ -48,6 +48,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
                     ("Настройка печати документов", CheckPrintPriceInLabel),                    
                     ("Выгрузить очередь документов", UnloadDocumentQueue),
                     ("Выбор размера этикетки", ShowLabelSizeChooser),
+                    ("Тестовая печать этикетки", TestLablePrint),
                 };
 
                 var action = tuple.Item1.ShowChooserPopup("Stickers4KitchenPlugin",
