@@ -106,6 +106,23 @@ namespace Stickers4Kitchen.Tests
             Assert.False(Stickers4KitchenPlugin.IsOfflineMode);
         }
 
+        [Fact]
+        public void WrongPasswordIsShownAndNothingIsLoaded()
+        {
+            var password = Settings.Default.IikoPassword;
+            Settings.Default["IikoPassword"] = "wrong";
+            try
+            {
+                PluginContext.Operations.Messages.Clear();
+                Assert.Null(ApiClient.Instance.GetStoreReport());
+                Assert.Contains("Неверный логин или пароль", PluginContext.Operations.Messages);
+            }
+            finally
+            {
+                Settings.Default["IikoPassword"] = password;
+            }
+        }
+
         private static void WithServerDown(Action action)
         {
             TestHost.Server.Stop();
