@@ -20,13 +20,9 @@ namespace Resto.Front.Api
         public Restaurant HostRestaurant { get; set; } = new Restaurant();
         public User CurrentUser { get; set; } = new User();
         public List<string> Messages { get; } = new List<string>();
-        public Dictionary<string, Action<(IViewManager, IReceiptPrinter)>> PluginsMenu { get; } = new Dictionary<string, Action<(IViewManager, IReceiptPrinter)>>();
 
-        public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager, IReceiptPrinter)> callback)
-        {
-            PluginsMenu.Add(caption, callback);
-            return Disposable.Create(() => PluginsMenu.Remove(caption));
-        }
+        // Меню плагинов рисует касса; здесь кнопку нажать некому.
+        public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager, IReceiptPrinter)> callback) => Disposable.Empty;
 
         public void AddErrorMessage(string message, string sender) => AddMessage(message);
         public void AddWarningMessage(string message, string sender) => AddMessage(message);
