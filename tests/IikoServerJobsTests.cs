@@ -64,11 +64,14 @@ namespace Stickers4Kitchen.Tests
             NotSendedActsColl.Clear();
             var sent = new NotSendedAct(Guid.NewGuid().ToString(), Document(TestHost.Soup), Document(TestHost.Soup).Items.Item);
             var refused = new NotSendedAct(Guid.NewGuid().ToString(), Document(TestHost.Compote), Document(TestHost.Compote).Items.Item);
-            NotSendedActsColl.AddOrUpdate(sent);
             NotSendedActsColl.AddOrUpdate(refused);
             WithServerDown(() => ApiClient.Instance.Ping());
             PluginContext.Operations.Messages.Clear();
 
+            SendActsTimer.TryUnloadQueueDocs();
+            Assert.DoesNotContain(PluginContext.Operations.Messages, m => m.StartsWith("Плагин перешел в онлайн режим"));
+
+            NotSendedActsColl.AddOrUpdate(sent);
             SendActsTimer.TryUnloadQueueDocs();
 
             Assert.Equal(new[] { refused.CacheGuid }, NotSendedActsColl.GetAll().Select(a => a.CacheGuid));

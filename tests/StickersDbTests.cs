@@ -42,14 +42,15 @@ namespace Stickers4Kitchen.Tests
             {
                 new LabelSizeHanlder();
                 Assert.Equal((120, 60), LabelSizeHanlder.LableSize);
-                new LabelSizeHanlder(new LabelSize(210, 60));
+                new LabelSizeHanlder(new LabelSize(210, 80));
+                Assert.Equal((210, 80), LabelSizeHanlder.LableSize);
             }
 
             LabelSizeHanlder.LableSize = (0, 0);
             using (TestHost.OpenDb())
             {
                 new LabelSizeHanlder();
-                Assert.Equal((210, 60), LabelSizeHanlder.LableSize);
+                Assert.Equal((210, 80), LabelSizeHanlder.LableSize);
             }
         }
 

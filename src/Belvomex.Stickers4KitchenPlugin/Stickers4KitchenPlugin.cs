@@ -119,15 +119,22 @@ namespace LormeDor.Plugins.Stickers4Kitchen
 
         private void LogConceptions()
         {
-            var accounts = ApiClient.Instance.GetAccountConception();
-            var sb = new System.Text.StringBuilder();
-            foreach (var account in accounts)
+            try
             {
-                sb.Append("Id: ").Append(account.Id).Append(", Name: ").Append(account.Name).AppendLine(".");
-            }
+                var accounts = ApiClient.Instance.GetAccountConception();
+                var sb = new System.Text.StringBuilder();
+                foreach (var account in accounts)
+                {
+                    sb.Append("Id: ").Append(account.Id).Append(", Name: ").Append(account.Name).AppendLine(".");
+                }
 
-            PluginContext.Log.Info($"============================= Conceptions ====================================\n{sb}");
-            PluginContext.Log.Info("==============================================================================");
+                PluginContext.Log.Info($"============================= Conceptions ====================================\n{sb}");
+                PluginContext.Log.Info("==============================================================================");
+            }
+            catch (Exception exc)
+            {
+                PluginContext.Log.Error($"{exc}");
+            }
         }
 
         private static void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)

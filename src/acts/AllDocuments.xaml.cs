@@ -48,18 +48,25 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                     }
                     foreach (var actCache in actToSend.Instanse.Items)
                     {
-                        if (!documentIds.Contains(actCache.GuidCache))
+                        try
                         {
-                            Button btnSavedAct = new Button
+                            if (!documentIds.Contains(actCache.GuidCache))
                             {
-                                Background = Brushes.White,
-                                Content = actCache.SendDateTime + " Акт не отправлен на сервер, " + PluginContext.Operations.GetProductById(actCache.Products[0].ProductId).Name,
-                                Uid = actCache.GuidCache.ToString(),
-                                FontSize = 15,
-                                Height = 50
-                            };
-                            btnSavedAct.Click += BtnOpenSavedClick;
-                            stack.Children.Add(btnSavedAct);
+                                Button btnSavedAct = new Button
+                                {
+                                    Background = Brushes.White,
+                                    Content = actCache.SendDateTime + " Акт не отправлен на сервер, " + PluginContext.Operations.GetProductById(actCache.Products[0].ProductId).Name,
+                                    Uid = actCache.GuidCache.ToString(),
+                                    FontSize = 15,
+                                    Height = 50
+                                };
+                                btnSavedAct.Click += BtnOpenSavedClick;
+                                stack.Children.Add(btnSavedAct);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            PluginContext.Log.Error($"{ex}");
                         }
                     }
                 }

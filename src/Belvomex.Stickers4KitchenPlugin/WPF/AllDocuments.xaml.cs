@@ -98,16 +98,23 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                                                    where i.Incoming orderby i.DocumentNum descending 
                                                    select i)
                 {
-                    var act = ActsToCheckColl.Get(storeReportItemDto.DocumentNum);
-
-                    if (act != null && !guids.Contains(Guid.Parse(act.GuidCache)))
+                    try
                     {
-                        guids.Add(Guid.Parse(act.GuidCache));
-                        var docInfo = storeReportItemDto.Date + " Номер документа : " +
-                                                  storeReportItemDto.DocumentNum + " " + PluginContext.Operations
-                                                      .GetProductById(new Guid(storeReportItemDto.Product)).Name;
-                        var label = "Документ №" + storeReportItemDto.DocumentNum;
-                        AddButton(docInfo, act.GuidCache, label);
+                        var act = ActsToCheckColl.Get(storeReportItemDto.DocumentNum);
+
+                        if (act != null && !guids.Contains(Guid.Parse(act.GuidCache)))
+                        {
+                            guids.Add(Guid.Parse(act.GuidCache));
+                            var docInfo = storeReportItemDto.Date + " Номер документа : " +
+                                                      storeReportItemDto.DocumentNum + " " + PluginContext.Operations
+                                                          .GetProductById(new Guid(storeReportItemDto.Product)).Name;
+                            var label = "Документ №" + storeReportItemDto.DocumentNum;
+                            AddButton(docInfo, act.GuidCache, label);
+                        }
+                    }
+                    catch (Exception exc)
+                    {
+                        PluginContext.Log.Error($"{exc}");
                     }
                 }
             }
@@ -125,12 +132,19 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                 _isSendedDocs = false;
                 foreach (var a in from a in ActsToSendColl.GetAll() orderby a.SendDateTime descending select a)
                 {
-                    if (!ActsToCheckColl.Contains(Guid.Parse(a.GuidCache)))
+                    try
                     {
-                        var docInfo = a.SendDateTime.ToString("dd.MM.yyyy") + " " + "Акт не отправлен на сервер, " +
-                                      PluginContext.Operations
-                                          .GetProductById(Guid.Parse(a.Products[0].ProductId)).Name;
-                        AddButton(docInfo, a.GuidCache);
+                        if (!ActsToCheckColl.Contains(Guid.Parse(a.GuidCache)))
+                        {
+                            var docInfo = a.SendDateTime.ToString("dd.MM.yyyy") + " " + "Акт не отправлен на сервер, " +
+                                          PluginContext.Operations
+                                              .GetProductById(Guid.Parse(a.Products[0].ProductId)).Name;
+                            AddButton(docInfo, a.GuidCache);
+                        }
+                    }
+                    catch (Exception exc)
+                    {
+                        PluginContext.Log.Error($"{exc}");
                     }
                 }
             }

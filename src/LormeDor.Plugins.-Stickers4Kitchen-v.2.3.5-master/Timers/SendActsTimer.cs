@@ -36,15 +36,17 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
                 if (!_processIsFree) return;
                 _processIsFree = false;
                 var acts = NotSendedActsColl.GetAll();
+                var sendedCount = 0;
                 foreach (var act in acts)
                 {
                     if (TrySend(act))
                     {
                         NotSendedActsColl.Remove(act);
+                        sendedCount++;
                         PluginContext.Log.Info($"Act '{act.CacheGuid}' sended to server.");
                     }
                 }
-                if (acts.Count > 0 && !Stickers4KitchenPlugin.IsOfflineMode && Stickers4KitchenPlugin.ConnectFailed)
+                if (sendedCount > 0 && !Stickers4KitchenPlugin.IsOfflineMode && Stickers4KitchenPlugin.ConnectFailed)
                 {
                     Stickers4KitchenPlugin.ConnectFailed = false;
                     PluginContext.Operations.AddNotificationMessage("Плагин перешел в онлайн режим. Связь восстановлена. Документы отправлены на сервер.", "Kitchen");

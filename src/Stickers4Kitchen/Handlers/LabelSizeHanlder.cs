@@ -37,13 +37,13 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
         {
             var size = _labelSize?.GetAllEntities().FirstOrDefault();
             LableSize = size != null
-                ? (size.Height, 60)
+                ? (size.Height, size.Width)
                 : (120, 60);
         }
 
         public LabelSizeHanlder(LabelSize lableSize)
         {
-            LableSize = (lableSize.Height, 60);
+            LableSize = (lableSize.Height, lableSize.Width);
 
             _labelSize?.RemoveAll();
             _labelSize.AddOrUpdate(lableSize);
