@@ -9,7 +9,6 @@ using LormeDor.Plugins.Stickers4Kitchen.Labels;
 using Resto.Front.Api;
 using Zebra.Sdk.Comm;
 using Zebra.Sdk.Printer.Discovery;
-using ConnectionException = Zebra.Sdk.Comm.ConnectionException;
 
 namespace LormeDor.Plugins.Stickers4Kitchen
 {
@@ -90,7 +89,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen
             Timers.CheckPrinterTimer.StartCheckPrintersStatusTimer();
         }
 
-        public static bool СheckPrinterAvailability(string ip)
+        public static bool CheckPrinterAvailability(string ip)
         {
             var res = true;
             Connection connection = null;
@@ -117,7 +116,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen
             {
                 if (Ips.TryGetValue(type, out var ip))
                 {
-                    if (СheckPrinterAvailability(ip))
+                    if (CheckPrinterAvailability(ip))
                     {
                         SendZplOverTcp(zplData, ip);
                     }

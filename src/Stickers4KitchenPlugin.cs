@@ -34,7 +34,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen
 
                 _subscriptions.Push(new Printer());
                 _subscriptions.Push(new StickersDb());
-                _subscriptions.Push(new Handlers.ButtonsHanlder());
+                _subscriptions.Push(new Handlers.ButtonsHandler());
                 _subscriptions.Push(
                     PluginContext.Notifications.CafeSessionClosing.Subscribe(CafeSessionClose));
 
@@ -47,13 +47,13 @@ namespace LormeDor.Plugins.Stickers4Kitchen
                     throw new StoreNotFoundException("One or more stores was not found.");
                 }
 
-                SendActsTimer.StartCheckPrintersStatusTimer();
+                SendActsTimer.StartSendActsTimer();
 
                 PluginContext.Log.Info("Configuration:");
                 PluginContext.Log.Info("========================================");
                 PluginContext.Log.Info($"DefaultPrinterPort: {Properties.Settings.Default.DefaultPrinterPort}");
-                PluginContext.Log.Info($"KitchenPrinterIp {Stickers4Kitchen.Properties.Settings.Default.KitchenPrinterIp}");
-                PluginContext.Log.Info($"KitchenPrinterName {Stickers4Kitchen.Properties.Settings.Default.KitchenUSBPrinterName}");
+                PluginContext.Log.Info($"KitchenPrinterIp {Properties.Settings.Default.KitchenPrinterIp}");
+                PluginContext.Log.Info($"KitchenPrinterName {Properties.Settings.Default.KitchenUSBPrinterName}");
                 PluginContext.Log.Info("========================================");
 
                 PluginContext.Log.Info("Plugin has been successfully launched.");
@@ -77,8 +77,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen
             PluginContext.Log.Info("Delete acts");
             ActsToSendColl.DeleteSendAct();
             ActsToCheckColl.Clear();
-            StoreRepotColl.Clear();
-            StoreRepotColl.Clear();
+            StoreReportColl.Clear();
+            StoreReportColl.Clear();
         }
 
         private void LogProductGroups()
@@ -121,11 +121,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen
         {
             try
             {
-                var accounts = ApiClient.Instance.GetAccountConception();
+                var conceptions = ApiClient.Instance.GetConceptions();
                 var sb = new System.Text.StringBuilder();
-                foreach (var account in accounts)
+                foreach (var conception in conceptions)
                 {
-                    sb.Append("Id: ").Append(account.Id).Append(", Name: ").Append(account.Name).AppendLine(".");
+                    sb.Append("Id: ").Append(conception.Id).Append(", Name: ").Append(conception.Name).AppendLine(".");
                 }
 
                 PluginContext.Log.Info($"============================= Conceptions ====================================\n{sb}");
@@ -139,13 +139,15 @@ namespace LormeDor.Plugins.Stickers4Kitchen
 
         private static void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
-            if ((args.ExceptionObject is AggregateException)) { (args.ExceptionObject as AggregateException).Handle(delegate (Exception exc) { return Stickers4KitchenPlugin.AggregateExceptionHandler(exc); }); }
+            if (args.ExceptionObject is AggregateException aggregateException)
+                aggregateException.Handle(AggregateExceptionHandler);
         }
 
         private static void UnhandledTaskExceptionHandler(object sender, UnobservedTaskExceptionEventArgs args)
         {
-            if ((args.Exception == null)) { return; }
-            args.Exception.Handle(delegate (Exception exc) { return Stickers4KitchenPlugin.AggregateExceptionHandler(exc); });
+            if (args.Exception == null)
+                return;
+            args.Exception.Handle(AggregateExceptionHandler);
             args.SetObserved();
         }
 

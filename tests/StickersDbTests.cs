@@ -40,17 +40,17 @@ namespace Stickers4Kitchen.Tests
         {
             using (TestHost.OpenDb())
             {
-                new LabelSizeHanlder();
-                Assert.Equal((120, 60), LabelSizeHanlder.LableSize);
-                new LabelSizeHanlder(new LabelSize(210, 80));
-                Assert.Equal((210, 80), LabelSizeHanlder.LableSize);
+                new LabelSizeHandler();
+                Assert.Equal((120, 60), LabelSizeHandler.LabelSize);
+                new LabelSizeHandler(new LabelSize(210, 80));
+                Assert.Equal((210, 80), LabelSizeHandler.LabelSize);
             }
 
-            LabelSizeHanlder.LableSize = (0, 0);
+            LabelSizeHandler.LabelSize = (0, 0);
             using (TestHost.OpenDb())
             {
-                new LabelSizeHanlder();
-                Assert.Equal((210, 80), LabelSizeHanlder.LableSize);
+                new LabelSizeHandler();
+                Assert.Equal((210, 80), LabelSizeHandler.LabelSize);
             }
         }
 

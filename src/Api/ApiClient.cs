@@ -11,9 +11,7 @@ using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml.Serialization;
-using AggregateException = System.AggregateException;
 using LormeDor.Plugins.Stickers4Kitchen.Exceptions;
-using Properties = LormeDor.Plugins.Stickers4Kitchen.Properties;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.Api
 {
@@ -151,14 +149,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             return entity;
         }
 
-        public List<ConceptionModel> GetAccountConception()
+        public List<ConceptionModel> GetConceptions()
         {
             PluginContext.Log.Info("Getting account entities");
             Authorize();
 
-            var accountsResponse = _client.GetAsync("resto/api/v2/entities/list?rootType=Conception").Result;
+            var conceptionsResponse = _client.GetAsync("resto/api/v2/entities/list?rootType=Conception").Result;
 
-            var responseJson = accountsResponse.Content.ReadAsStringAsync().Result;
+            var responseJson = conceptionsResponse.Content.ReadAsStringAsync().Result;
             
             PluginContext.Log.Info(responseJson ?? "");
 
@@ -166,11 +164,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
 
             var entity = JsonConvert.DeserializeObject<List<ConceptionModel>>(responseJson);
 
-            if (accountsResponse.IsSuccessStatusCode == false)
+            if (conceptionsResponse.IsSuccessStatusCode == false)
             {
                 throw new IikoApiClientException(
-                    $"Unable to GetAccountConception\n" +
-                    $"ResposeCode: '{accountsResponse.StatusCode}'; Reason: {accountsResponse.ReasonPhrase}; Content: {responseJson}.");
+                    $"Unable to GetConceptions\n" +
+                    $"ResposeCode: '{conceptionsResponse.StatusCode}'; Reason: {conceptionsResponse.ReasonPhrase}; Content: {responseJson}.");
             }
 
             return entity;
@@ -181,18 +179,18 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             PluginContext.Log.Info("Getting product entities");
             Authorize();
 
-            var rest = PluginContext.Operations.GetHostRestaurant().DepartmentId;
-            var accountsResponse = _client.GetAsync($"resto/api/v2/price?dateFrom={DateTime.Now:yyyy-MM-dd}&departmentId={rest}&key={_authorizationKey}").Result;
+            var departmentId = PluginContext.Operations.GetHostRestaurant().DepartmentId;
+            var pricesResponse = _client.GetAsync($"resto/api/v2/price?dateFrom={DateTime.Now:yyyy-MM-dd}&departmentId={departmentId}&key={_authorizationKey}").Result;
 
-            var responseJson = accountsResponse.Content.ReadAsStringAsync().Result;
+            var responseJson = pricesResponse.Content.ReadAsStringAsync().Result;
             Logout();
             var entity = JsonConvert.DeserializeObject<ProductsResponse>(responseJson);
 
-            if (accountsResponse.IsSuccessStatusCode == false)
+            if (pricesResponse.IsSuccessStatusCode == false)
             {
                 throw new IikoApiClientException(
                     $"Unable to GetProducts\n" +
-                    $"ResponseCode: '{accountsResponse.StatusCode}'; Reason: {accountsResponse.ReasonPhrase}; Content: {responseJson}.");
+                    $"ResponseCode: '{pricesResponse.StatusCode}'; Reason: {pricesResponse.ReasonPhrase}; Content: {responseJson}.");
             }
 
             if (string.Equals(entity.Result, "SUCCESS", StringComparison.OrdinalIgnoreCase))
@@ -220,28 +218,28 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             Authorize();
             try
             {
-                var drugOpertaionResponse =
+                var productionDocumentResponse =
                     _client.PostAsync($"resto/api/documents/import/productionDocument", content).Result;
 
                 var responseJson =
-                    drugOpertaionResponse.Content.ReadAsStringAsync().Result;
+                    productionDocumentResponse.Content.ReadAsStringAsync().Result;
 
                 PluginContext.Log.Info($"Logout {_client.BaseAddress}resto/api/documents/import/productionDocument");
                 PluginContext.Log.Info("ProductionDocument requestBody "+ requestBody);
 
-                if (drugOpertaionResponse.IsSuccessStatusCode == false)
+                if (productionDocumentResponse.IsSuccessStatusCode == false)
                 {
                     PluginContext.Operations.AddErrorMessage("Ошибка при формировании документа на сервере",
                         "Kitchen");
 
                     throw new IikoApiClientException(
-                        $"Unable ProductionDocument: '{drugOpertaionResponse.StatusCode}'; Reason: {drugOpertaionResponse.ReasonPhrase}.");
+                        $"Unable ProductionDocument: '{productionDocumentResponse.StatusCode}'; Reason: {productionDocumentResponse.ReasonPhrase}.");
                 }
 
-                var stream = drugOpertaionResponse.Content.ReadAsStreamAsync().Result;
+                var stream = productionDocumentResponse.Content.ReadAsStreamAsync().Result;
 
-                var serializer1 = new XmlSerializer(typeof(DocumentValidationResult));
-                var resp = (DocumentValidationResult)serializer1.Deserialize(stream);
+                var resultSerializer = new XmlSerializer(typeof(DocumentValidationResult));
+                var resp = (DocumentValidationResult)resultSerializer.Deserialize(stream);
                 Logout();
                 return resp;
             }

@@ -39,9 +39,9 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
             }
         }
 
-        public static void DeleteAct(Guid cacheGuide)
+        public static void DeleteAct(Guid cacheGuid)
         {
-            _actToSend.Remove(cacheGuide);
+            _actToSend.Remove(cacheGuid);
         }
 
         public static NewActCache CheckAct(Guid num)

@@ -41,7 +41,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
             }
         }
 
-        internal static bool TreGet(Guid idDoc, out NotSendedAct act)
+        internal static bool TryGet(Guid idDoc, out NotSendedAct act)
         {
             act = null;
             try

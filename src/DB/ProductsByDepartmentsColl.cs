@@ -9,7 +9,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
     internal class ProductsByDepartmentsColl
     {
         private const string _name = "HierarchicalMenu";
-        private static LiteDatabaseCollection<ProductByDepartment> _hierarchicalMenu;
+        private static LiteDatabaseCollection<ProductByDepartment> _productsByDepartments;
 
         public ProductsByDepartmentsColl()
         {
@@ -19,7 +19,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
         {
             try
             {
-                _hierarchicalMenu = dataBase.CreateNewCollection<ProductByDepartment>(_name);
+                _productsByDepartments = dataBase.CreateNewCollection<ProductByDepartment>(_name);
             }
             catch (Exception e)
             {
@@ -31,7 +31,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
         {
             try
             {
-                return _hierarchicalMenu?.GetAllEntities() ?? new List<ProductByDepartment>();
+                return _productsByDepartments?.GetAllEntities() ?? new List<ProductByDepartment>();
             }
             catch (Exception e)
             {
@@ -47,7 +47,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
                 Clear();
                 foreach (var item in productByDepartments)
                 {
-                    _hierarchicalMenu?.AddOrUpdate(item);
+                    _productsByDepartments?.AddOrUpdate(item);
                 }
             }
             catch (Exception e)
@@ -58,7 +58,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
 
         internal static void Clear()
         {
-            _hierarchicalMenu?.RemoveAll();
+            _productsByDepartments?.RemoveAll();
         }
     }
 }

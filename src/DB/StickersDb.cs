@@ -25,10 +25,10 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
                 StoresColl.CreateCollection(_db);
                 ActsToSendColl.CreateCollection(_db);
                 ActsToCheckColl.CreateCollection(_db);
-                StoreRepotColl.CreateCollection(_db);
+                StoreReportColl.CreateCollection(_db);
                 NotSendedActsColl.CreateCollection(_db);
                 ProductsByDepartmentsColl.CreateCollection(_db);
-                LabelSizeHanlder.CreateCollection(_db);
+                LabelSizeHandler.CreateCollection(_db);
             }
             catch (Exception e)
             {

@@ -75,8 +75,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
                     var productGroup = product.TryGetParent();
                     if (productGroup is not null)
                     {
-                        var lowestLevelProductGroup = GetHierarchicalGroup(productGroup);
-                        activeByRestaurantSectionProducts.Add(product, lowestLevelProductGroup.Id);
+                        var topLevelProductGroup = GetHierarchicalGroup(productGroup);
+                        activeByRestaurantSectionProducts.Add(product, topLevelProductGroup.Id);
                     }
                 }
 

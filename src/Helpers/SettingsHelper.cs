@@ -32,7 +32,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Helpers
             }
             catch (Exception ex)
             {
-                PluginContext.Log.Error(@$"{ex}");
+                PluginContext.Log.Error($"{ex}");
                 return false;
             }
         }

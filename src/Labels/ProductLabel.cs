@@ -1,5 +1,4 @@
 using System.Globalization;
-using LormeDor.Plugins.Stickers4Kitchen;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Assortment;
 using System.Text;
@@ -47,7 +46,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
             var circumflex = "\\&";
             var defrostProduct = "Продукт в открытой упаковке не хранить. Продукт готов к употреблению. Может содержать следы горчицы, орехов, кунжута, молочных продуктов, ракообразных, рыбы, злаков, содержащих глютен.";
 
-            var (compound, storageConditions, foodstuff) = GetDescription(product.Description);
+            var (storageConditions, compound, foodstuff) = GetDescription(product.Description);
 
             var format = GetFormattedAddress();
 
@@ -55,8 +54,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
 
             var (qrHorizontalIndex, qrVerticalIndex) = GetQrCoordinates(qrData);
 
-            var width = LormeDor.Plugins.Stickers4Kitchen.Handlers.LabelSizeHanlder.LableSize.Item2 * 8-80;
-            var height = LormeDor.Plugins.Stickers4Kitchen.Handlers.LabelSizeHanlder.LableSize.Item1 * 8-50;
+            var width = LabelSizeHandler.LabelSize.Width * 8-80;
+            var height = LabelSizeHandler.LabelSize.Height * 8-50;
 
 
             var commandAct =
@@ -100,11 +99,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(defrostProduct)) +
                 $"^FH^FD{defrostProduct}^FS" +
                 $"^FO20,{verticalIndex = GetVerticalCoordinate(startVerticalIndex, stringCount)}" +
-                string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(compound)) +
-                $"^FH^FD{compound}^FS" +
-                $"^FO20,{verticalIndex = GetVerticalCoordinate(verticalIndex, stringCount)}" +
                 string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(storageConditions)) +
                 $"^FH^FD{storageConditions}^FS" +
+                $"^FO20,{verticalIndex = GetVerticalCoordinate(verticalIndex, stringCount)}" +
+                string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(compound)) +
+                $"^FH^FD{compound}^FS" +
                 $"^FO20,{verticalIndex = GetVerticalCoordinate(verticalIndex, stringCount)}" +
                 string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(foodstuff)) +
                 $"^FH^FD{foodstuff}^FS" +
@@ -197,8 +196,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
         /// </summary>
         private static int GetCountOfStrings(string text)
         {
-            var maxStringTextLegth = (int)Math.Round(LormeDor.Plugins.Stickers4Kitchen.Handlers.LabelSizeHanlder.LableSize.Item2 * .8 - 7);
-            var countStringPart = (decimal)text.Length / maxStringTextLegth;
+            var maxStringTextLength = (int)Math.Round(LabelSizeHandler.LabelSize.Width * .8 - 7);
+            var countStringPart = (decimal)text.Length / maxStringTextLength;
 
             return Math.Round(countStringPart) < countStringPart
                 ? (int)(Math.Round(countStringPart) + 1)
@@ -276,7 +275,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
             var storageConditionsIndex = description.IndexOf("Условия хранения");
             var foodstuffIndex = description.IndexOf("Пищевая ценность");
 
-            var (foodstuffStartPosition, foodstuffLength) = (storageConditionsIndex == -1 || storageConditionsIndex < compoundIndex)
+            var (compoundStartPosition, compoundLength) = (storageConditionsIndex == -1 || storageConditionsIndex < compoundIndex)
                                                             ? (foodstuffIndex == -1 || foodstuffIndex < compoundIndex ? (compoundIndex, description.Length - 1 - compoundIndex) : (compoundIndex, foodstuffIndex - compoundIndex))
                                                             : (compoundIndex, storageConditionsIndex - compoundIndex);
 
@@ -284,7 +283,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                                                                             ? (foodstuffIndex == -1 || foodstuffIndex < storageConditionsIndex ? (storageConditionsIndex, description.Length - 1 - storageConditionsIndex) : (storageConditionsIndex, foodstuffIndex - storageConditionsIndex))
                                                                             : (storageConditionsIndex, compoundIndex - storageConditionsIndex);
 
-            var (foodstuffRestorationStartPosition, foodstuffRestorationLength) = (storageConditionsIndex == -1 || storageConditionsIndex < foodstuffIndex)
+            var (foodstuffStartPosition, foodstuffLength) = (storageConditionsIndex == -1 || storageConditionsIndex < foodstuffIndex)
                                                                                   ? (compoundIndex == -1 || compoundIndex < foodstuffIndex ? (foodstuffIndex, description.Length - 1 - foodstuffIndex) : (foodstuffIndex, compoundIndex - foodstuffIndex))
                                                                                   : (foodstuffIndex, storageConditionsIndex - foodstuffIndex);
 
@@ -293,11 +292,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 : string.Empty;
 
             var compound = compoundIndex != -1
-                ? description.Substring(foodstuffStartPosition, foodstuffLength) + "\n"
+                ? description.Substring(compoundStartPosition, compoundLength) + "\n"
                 : string.Empty;
 
             var foodstuff = foodstuffIndex != -1
-                ? description.Substring(foodstuffRestorationStartPosition, foodstuffRestorationLength) + "\n"
+                ? description.Substring(foodstuffStartPosition, foodstuffLength) + "\n"
                 : string.Empty;
 
             return (storageConditions, compound, foodstuff);
@@ -322,7 +321,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
             int verticalIndex;
 
             var circumflex = "\\&";
-            var (compound, storageConditions, foodstuff) = GetDescription("Пищевая ценность: белки - 8г, жиры - 8г, углеводы - 28г, калорийность - 217 ккал. Условия хранения: хранить при температуре от 5 до +25. Состав: мука пшеничная в/с, сметана, яйцо, сливочное масло, соль, сода, картофель, говядина, репчатый лук, сливочное масло, соль, перец ч/м.");
+            var (storageConditions, compound, foodstuff) = GetDescription("Пищевая ценность: белки - 8г, жиры - 8г, углеводы - 28г, калорийность - 217 ккал. Условия хранения: хранить при температуре от 5 до +25. Состав: мука пшеничная в/с, сметана, яйцо, сливочное масло, соль, сода, картофель, говядина, репчатый лук, сливочное масло, соль, перец ч/м.");
 
             var defrostProduct = "Продукт в открытой упаковке не хранить. Продукт готов к употреблению. Может содержать следы горчицы, орехов, кунжута, молочных продуктов, ракообразных, рыбы, злаков, содержащих глютен.";
 
@@ -353,11 +352,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(defrostProduct)) +
                 $"^FH^FD{defrostProduct}^FS" +
                 $"^FO20,{verticalIndex = GetVerticalCoordinate(startVerticalIndex, stringCount)}" +
-                string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(compound)) +
-                $"^FH^FD{compound}^FS" +
-                $"^FO20,{verticalIndex = GetVerticalCoordinate(verticalIndex, stringCount)}" +
                 string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(storageConditions)) +
                 $"^FH^FD{storageConditions}^FS" +
+                $"^FO20,{verticalIndex = GetVerticalCoordinate(verticalIndex, stringCount)}" +
+                string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(compound)) +
+                $"^FH^FD{compound}^FS" +
                 $"^FO20,{GetVerticalCoordinate(verticalIndex, stringCount)}" +
                 string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(foodstuff)) +
                 $"^FH^FD{foodstuff}^FS" +
@@ -383,7 +382,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
         /// <summary>
         ///  Конвертирование текста в шестнадцатеричные коды
         /// </summary>
-        private static string StringConverTextToHex(string text)
+        private static string ConvertTextToHex(string text)
         {
             var retval = "";
             foreach (var e in text.ToCharArray())

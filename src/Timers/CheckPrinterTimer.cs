@@ -28,7 +28,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
             foreach (var ip in Printer.Ips)
             {
                 string state = "ALIVE";
-                if (Printer.СheckPrinterAvailability(ip.Value))
+                if (Printer.CheckPrinterAvailability(ip.Value))
                 {
                     if (Printer.UnavailablePrinters.Contains(ip.Value))
                     {

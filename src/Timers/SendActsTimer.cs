@@ -13,12 +13,12 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
     {
         #region Fields
         private static bool _processIsFree = true;
-        private static TimeSpan _timeOut = TimeSpan.FromMinutes(Settings.Default.SendTime.TotalMinutes);
+        private static TimeSpan _timeOut = Settings.Default.SendTime;
         private static Timer _sendActsTimer;
         #endregion
 
         #region Public methods
-        public static void StartCheckPrintersStatusTimer()
+        public static void StartSendActsTimer()
         {
             _sendActsTimer = new Timer(OnTimedEvent, null, TimeSpan.FromMinutes(0), _timeOut);
         }

@@ -62,10 +62,10 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         private void BtnOpenDocClick(object sender, RoutedEventArgs e)
         {
             Close();
-            Button tb = (Button)e.OriginalSource;
+            var button = (Button)e.OriginalSource;
             UiDispatcher.DispatcherCallback(() =>
             {
-                _showDocs = new ShowDocs(_viewManager, _isSendedDocs, tb.Uid, tb.Tag as string ?? string.Empty)
+                _showDocs = new ShowDocs(_viewManager, _isSendedDocs, button.Uid, button.Tag as string ?? string.Empty)
                 {
                     Topmost = true
                 };
@@ -181,7 +181,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
                 PluginContext.Operations.AddErrorMessage(errorMsg, Stickers4KitchenPlugin.Sender);
             
-                report = StoreRepotColl.Get();
+                report = StoreReportColl.Get();
             }
         
             if (report == null)
@@ -191,7 +191,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         
             if (!Stickers4KitchenPlugin.IsOfflineMode)
             {
-                StoreRepotColl.Update(report);
+                StoreReportColl.Update(report);
             }
 
             return report;

@@ -28,7 +28,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         private List<MenuItem> _menuItems;
         private WeightProductsInputView _weightProductsInputView;
         private readonly List<Button> _allButtons = new List<Button>();
-        private readonly Guid _cacheGuide = Guid.NewGuid();
+        private readonly Guid _cacheGuid = Guid.NewGuid();
         private int _index = 1;
        
         #endregion
@@ -39,7 +39,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         {
             try
             {
-                _cacheGuide = !string.IsNullOrEmpty(docNumber) ? new Guid(docNumber) : _cacheGuide;
+                _cacheGuid = !string.IsNullOrEmpty(docNumber) ? new Guid(docNumber) : _cacheGuid;
                 _viewManager = vm;
                 InitializeComponent();
 
@@ -221,7 +221,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                 if (storeReport == null)
                     return;
 
-                DB.StoreRepotColl.Update(storeReport);
+                DB.StoreReportColl.Update(storeReport);
             }
             catch (Exception ex)
             {
@@ -253,16 +253,16 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
             DB.ActsToSendColl.CheckAndAdd(new NewActCache
             {
                 Products = products,
-                GuidCache = _cacheGuide.ToString(),
+                GuidCache = _cacheGuid.ToString(),
                 SendDateTime = DateTime.Now
-            }, _cacheGuide);
+            }, _cacheGuid);
             PluginContext.Operations.AddNotificationMessage("Документ сохранен", "Kitchen");
         }
 
         private void Send()
         {
             NotSendedAct notSendedAct = null;
-            var cacheGuid = _cacheGuide.ToString();
+            var cacheGuid = _cacheGuid.ToString();
             try
             {
                 var items = GetProductsToSendInProductionDocument(GetProductsList());
@@ -296,8 +296,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                 DB.ActsToCheckColl.CheckAndAdd(new ActCodeCache
                 {
                     Code = validationResult.DocumentNumber,
-                    GuidCache = _cacheGuide.ToString()
-                }, _cacheGuide);
+                    GuidCache = _cacheGuid.ToString()
+                }, _cacheGuid);
                 PluginContext.Operations.AddNotificationMessage("Документ отправлен на сервер", "Kitchen");
                 Close();
             }
@@ -317,14 +317,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
             var excludedPrintingWordsInProductsName = new string[Properties.Settings.Default.ExcludedPrintingWordsInProductsName.Count];
             Properties.Settings.Default.ExcludedPrintingWordsInProductsName.CopyTo(excludedPrintingWordsInProductsName, 0);
 
-            var productToSend = products
+            var productsToPrint = products
                 .Select(item => PluginContext.Operations.GetProductById(Guid.Parse(item.Product)))
                 .Where(i => !excludedPrintingWordsInProductsName
                     .Where(v => !string.IsNullOrWhiteSpace(v))
                     .Any(w => i.Name.ToLower().Contains(w.ToLower())))
                 .ToList();
 
-            return products.Where(i => productToSend.Any(p => p.Id.Equals(Guid.Parse(i.Product)))).ToList();
+            return products.Where(i => productsToPrint.Any(p => p.Id.Equals(Guid.Parse(i.Product)))).ToList();
         }
 
         private void Print()

@@ -11,7 +11,6 @@ using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Data.View;
 using Resto.Front.Api.UI;
-using Guid = System.Guid;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 {
@@ -49,7 +48,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                         IsReadOnly = true,
                         Text = PluginContext.Operations.GetProductById(Guid.Parse(p.ProductId)).Name,
                         Margin = new Thickness(0, 0, -146, 0),
-                        Uid = p.ProductId.ToString(),
+                        Uid = p.ProductId,
                         TabIndex = _index,
                         FontSize = 15,
                         TextWrapping = TextWrapping.Wrap,
@@ -59,7 +58,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
                     };
 
-                    var textBox2 = new TextBox
+                    var countBox = new TextBox
                     {
                         IsReadOnly = true,
                         Text = p.Count.ToString(),
@@ -74,7 +73,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
                     _index++;
                     stack.Children.Add(textBox);
-                    stack.Children.Add(textBox2);
+                    stack.Children.Add(countBox);
 
                 }
 

@@ -15,9 +15,9 @@ using System.Reactive.Disposables;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 {
-    class ButtonsHanlder : IDisposable
+    class ButtonsHandler : IDisposable
     {
-        public LabelSizeHanlder SizePositionHandler = new LabelSizeHanlder();
+        public LabelSizeHandler SizePositionHandler = new LabelSizeHandler();
 
         private static CreateDocWpf CreateDocWpf { get; set; }
         private static AllDocuments AllDocuments { get; set; }
@@ -27,7 +27,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 
         readonly CompositeDisposable _subs;
 
-        internal ButtonsHanlder()
+        internal ButtonsHandler()
         {
             _subs = new CompositeDisposable
             {
@@ -48,7 +48,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
                     ("Настройка печати документов", CheckPrintPriceInLabel),                    
                     ("Выгрузить очередь документов", UnloadDocumentQueue),
                     ("Выбор размера этикетки", ShowLabelSizeChooser),
-                    ("Тестовая печать этикетки", TestLablePrint),
+                    ("Тестовая печать этикетки", TestLabelPrint),
                 };
 
                 var action = tuple.Item1.ShowChooserPopup("Stickers4KitchenPlugin",
@@ -63,18 +63,18 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
             }
         }
         
-        private void TestLablePrint((IViewManager, IReceiptPrinter) tuple)
+        private void TestLabelPrint((IViewManager, IReceiptPrinter) tuple)
         {
             try
             {
-                var handCanceled = tuple.Item1.ShowYesNoCancelPopup("Stickers4KitchenPlugin",
+                var isManualInput = tuple.Item1.ShowYesNoCancelPopup("Stickers4KitchenPlugin",
                     "Ввести команду вручную?");
-                if (!handCanceled.HasValue)
+                if (!isManualInput.HasValue)
                 {
                     return;
                 }
 
-                if (handCanceled.Value)
+                if (isManualInput.Value)
                 {
                     var command = tuple.Item1.ShowKeyboard("Ввод-ZPL команды", "", true);
                     if (string.IsNullOrEmpty(command))
@@ -99,7 +99,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
             }
             catch (Exception ex)
             {
-                PluginContext.Log.Error(@$"{ex}");
+                PluginContext.Log.Error($"{ex}");
                 throw;
             }
 
@@ -107,14 +107,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 
         private void ShowLabelSizeChooser((IViewManager, IReceiptPrinter) tuple)
         {
-            var label200x60 = new LabelSize(120, 60);
-            var label300x60 = new LabelSize(180, 60);
-            var label350x60 = new LabelSize(210, 60);
-            var label500x60 = new LabelSize(300, 60);
+            var label120x60 = new LabelSize(120, 60);
+            var label180x60 = new LabelSize(180, 60);
+            var label210x60 = new LabelSize(210, 60);
+            var label300x60 = new LabelSize(300, 60);
 
-            var sizes = new List<string> { label200x60.ToString(), label300x60.ToString(), label350x60.ToString(), label500x60.ToString() };
+            var sizes = new List<string> { label120x60.ToString(), label180x60.ToString(), label210x60.ToString(), label300x60.ToString() };
 
-            var sizesList = new List<LabelSize> { label200x60, label300x60, label350x60, label500x60 };
+            var sizesList = new List<LabelSize> { label120x60, label180x60, label210x60, label300x60 };
 
             var buttonIndex = tuple.Item1.ShowChooserPopup("Выберите размер", sizes);
             if (buttonIndex == -1)
@@ -122,8 +122,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
                 return;
             }
 
-            var selectedLableSize = sizesList[buttonIndex];
-            SizePositionHandler = new LabelSizeHanlder(selectedLableSize);
+            var selectedLabelSize = sizesList[buttonIndex];
+            SizePositionHandler = new LabelSizeHandler(selectedLabelSize);
         }
 
         private void OpenDoc((IViewManager, IReceiptPrinter) obj)

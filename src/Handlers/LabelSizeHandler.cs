@@ -6,9 +6,9 @@ using System.Linq;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 {
-    public class LabelSizeHanlder
+    public class LabelSizeHandler
     {
-        public static (int Width, int Height) LableSize { get; set; }
+        public static (int Height, int Width) LabelSize { get; set; }
         public static string SizeDescription { get; set; }
 
         public static string AddressOffset { get; set; }
@@ -29,26 +29,26 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
             }
             catch (Exception ex)
             {
-                PluginContext.Log.Error(@$"{ex}");
+                PluginContext.Log.Error($"{ex}");
             }
         }
 
-        public LabelSizeHanlder()
+        public LabelSizeHandler()
         {
             var size = _labelSize?.GetAllEntities().FirstOrDefault();
-            LableSize = size != null
+            LabelSize = size != null
                 ? (size.Height, size.Width)
                 : (120, 60);
         }
 
-        public LabelSizeHanlder(LabelSize lableSize)
+        public LabelSizeHandler(LabelSize labelSize)
         {
-            LableSize = (lableSize.Height, lableSize.Width);
+            LabelSize = (labelSize.Height, labelSize.Width);
 
             _labelSize?.RemoveAll();
-            _labelSize.AddOrUpdate(lableSize);
-            PluginContext.Operations.AddNotificationMessage($"Выбран размер этикеток {lableSize}", "Kitchen");
-            PluginContext.Log.Info($"Label size selected {lableSize.Width} x {lableSize.Height}");
+            _labelSize.AddOrUpdate(labelSize);
+            PluginContext.Operations.AddNotificationMessage($"Выбран размер этикеток {labelSize}", "Kitchen");
+            PluginContext.Log.Info($"Label size selected {labelSize.Width} x {labelSize.Height}");
         }
     }
 }

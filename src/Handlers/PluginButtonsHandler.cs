@@ -12,15 +12,15 @@ using LormeDor.Plugins.Stickers4Kitchen.WPF;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 {
-    internal class PluginButtonsHanlder: IDisposable
+    internal class PluginButtonsHandler: IDisposable
     {
         private readonly CompositeDisposable _subs;
-        public LabelSizeHanlder SizePositionHandler = new LabelSizeHanlder();
+        public LabelSizeHandler SizePositionHandler = new LabelSizeHandler();
         private static CreateDocWpf CreateDocWpf { get; set; }
         private static AllDocuments AllDocuments { get; set; }
         private static PrintSettings PrintSettings { get; set; }
 
-        internal PluginButtonsHanlder()
+        internal PluginButtonsHandler()
         {
             var subs = new CompositeDisposable();
 
@@ -35,13 +35,13 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
 
         private void ShowLabelSizeChooser((IViewManager, IReceiptPrinter) tuple)
         {
-            var l1 = new LabelSize(120,60);
-            var l2 = new LabelSize(180,60);
-            var l3 = new LabelSize(210,60);
-            var l4 = new LabelSize(300,60);
+            var label120x60 = new LabelSize(120,60);
+            var label180x60 = new LabelSize(180,60);
+            var label210x60 = new LabelSize(210,60);
+            var label300x60 = new LabelSize(300,60);
             
-            var sizes = new List<string>() { l1.ToString(), l2.ToString(), l3.ToString(), l4.ToString() };
-            var labelSizes = new List<LabelSize>() { l1, l2, l3, l4 };
+            var sizes = new List<string>() { label120x60.ToString(), label180x60.ToString(), label210x60.ToString(), label300x60.ToString() };
+            var labelSizes = new List<LabelSize>() { label120x60, label180x60, label210x60, label300x60 };
             
             var selected = tuple.Item1.ShowChooserPopup("Выберите размер", sizes, -1, ButtonWidth.Long);
 
@@ -51,7 +51,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Handlers
             }
             
             var selectedSize = labelSizes[selected];
-            SizePositionHandler = new LabelSizeHanlder(selectedSize);
+            SizePositionHandler = new LabelSizeHandler(selectedSize);
         }
 
         private void OpenDoc((IViewManager, IReceiptPrinter) obj)

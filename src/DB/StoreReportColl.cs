@@ -6,12 +6,12 @@ using Resto.Front.Api;
 
 namespace LormeDor.Plugins.Stickers4Kitchen.DB
 {
-    internal class StoreRepotColl
+    internal class StoreReportColl
     {
         private const string _name = "StoreReport";
-        private static LiteDatabaseCollection<StoreReportItemDtoes> _storeRepotColl;
+        private static LiteDatabaseCollection<StoreReportItemDtoes> _storeReportColl;
 
-        public StoreRepotColl()
+        public StoreReportColl()
         {
         }
 
@@ -19,7 +19,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
         {
             try
             {
-                _storeRepotColl = dataBase.CreateNewCollection<StoreReportItemDtoes>(_name);
+                _storeReportColl = dataBase.CreateNewCollection<StoreReportItemDtoes>(_name);
             }
             catch (Exception e)
             {
@@ -31,7 +31,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
         {
             try
             {
-                return _storeRepotColl?.GetAllEntities()?.FirstOrDefault();
+                return _storeReportColl?.GetAllEntities()?.FirstOrDefault();
             }
             catch (Exception e)
             {
@@ -45,7 +45,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
             try
             {
                 Clear();
-                _storeRepotColl?.AddOrUpdate(storeReport);
+                _storeReportColl?.AddOrUpdate(storeReport);
             }
             catch (Exception e)
             {
@@ -55,7 +55,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.DB
 
         internal static void Clear()
         {
-            _storeRepotColl?.RemoveAll();
+            _storeReportColl?.RemoveAll();
         }
     }
 }
