@@ -48,7 +48,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
 
             var (storageConditions, compound, foodstuff) = GetDescription(product.Description);
 
-            var format = GetFormattedAddress();
+            var address = GetFormattedAddress();
 
             var qrData = Properties.Settings.Default.UrlForQr + DateTime.Now.ToString("yyyy-MM-dd");
 
@@ -108,8 +108,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(foodstuff)) +
                 $"^FH^FD{foodstuff}^FS" +
                 $"^FO20,{height-180}" +
-                string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(format)) +
-                $"^FH^FD{format}^FS" +
+                string.Format("^FB{0},{1},0,L", width, stringCount = GetCountOfStrings(address)) +
+                $"^FH^FD{address}^FS" +
 
                 $"^FO20,{height-40}^FH^FDМного^FS" +
                 $"^FO20,{height-20}^FH^FDВпечатлений?^FS" +
@@ -325,13 +325,13 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
 
             var defrostProduct = "Продукт в открытой упаковке не хранить. Продукт готов к употреблению. Может содержать следы горчицы, орехов, кунжута, молочных продуктов, ракообразных, рыбы, злаков, содержащих глютен.";
 
-            var format = GetFormattedAddress();     
+            var address = GetFormattedAddress();     
 
             var qrData = Properties.Settings.Default.UrlForQr + DateTime.Now.ToString("yyyy-MM-dd");
 
             var (qrHorizontalIndex, qrVerticalIndex) = GetQrCoordinates(qrData);
 
-            decimal weight = 120;
+            decimal price = 120;
             var name = "Эчпочмак с говядиной (бездрожжевой)";
 
             command = !string.IsNullOrEmpty(command) ? command : $@"^XA^LH120,20^GFA,1080,1080,20,,K0C,I03FFC,003IFE,01KF,07KF8,0LF8,1LFC,:3LFC1C1C,3KF9E3C1C,3IFC19E3C1C1,3IF808E3C1C18I03C01C,3F03088F3C1C1CI03C03E,3E01188F3C1C1EI03E07E,3E311C4F3C1E0EI03F07E,3E391C4F3C1E0FI03F0FEK038K0E,3E201C477C1EK03F8FE3C3E1FF0FFC7FC,1E208847FC1FK03F9FE3C3E3FF8FFCFFE,1E3880CFFC1FCJ03FDFE3C3E3EFCFFCFBF,1E00C1MF9I03IFE3C3E7C7CF81F1F,1F01PF8003DFBE3FFE7C3CF81F0F,0F87PF8003CFBE3FFE7C3CF81F0F,0SF8003CF3E3FFE7C3CF81F0F,0MF87IFJ03C73E3E3E7C3CF81F0F,07KFE00FF8J03C03E3C3E7C7CF81F1F,07KFC007FK03C03E3C3E3FF8F80FFE,07KF8003EK03C03E3C3E3FF8F80FFE,03KF0783E0FI03C03E3C3E1FF0F803FC,01JFE0F83C1F8,00IFDE0FC3C1F8,I0FEDE0IFC1F8,I07E1E0IFC1F8,::I07C1E0FC3C1F8,I07C1E0F83E0F,I0381F0703E0FI01FFC1FC01F807F00FE01FF,K03FI03EK01FFC3FF07FE0FF81FF07FF,K07F8007FK01FFC7FF8IF1FFC3FF87FF,K0FFC01FFCJ01E7C7CF8F9F3E3E7C7CF0F,I07PF8001E3CF879F0F3E3E7C7CF0F,I07PF8001E3CF87DF003C1E7C00F9F,I07PFI01E3CF87DF003C1E7C007FF,I07PFI01E3CF879F003C1E7C003FF,I03F03FFE00FFI03E3CF878F0F3E3E7C7C3FF,I03C00FF800FEI07C3C7CF8F9F3E3E7EFC78F,I018007FI0FEI07C3C7FF8FFE1FFC3FF878F,I01I03EI0FCI0787C3FF07FC0FF81FF0F1F,K0783E0F0F8I0603C0FC01F003E007C0F0F,K0FCFC1F0F,K0IFC1F0C,K03FFE0F,,^FS^LH0,0^CI28^CF0,30^FO30,80^FB400,3,1,C^FH^FD{name}{circumflex}^FS^CF0,20^FO20,150" +
@@ -342,7 +342,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 string.Format("^FH^FDГоден до: {0:dd.MM.yy HH:mm}^FS", DateTime.Now.AddDays(1)) +
                 //// Цена
                 "^FO20,190" +
-                $"^FH^FDЦена: {weight}р.^FS" +
+                $"^FH^FDЦена: {price}р.^FS" +
                 //// Штрихкод
                 "^FO20,225^BY2,3,40^BC^FD12345567890123^FS" +
                 //// Вес
@@ -361,8 +361,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
                 string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(foodstuff)) +
                 $"^FH^FD{foodstuff}^FS" +
                 $"^FO20,670" +
-                string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(format)) +
-                $"^FH^FD{format}^FS" +
+                string.Format("^FB400,{0},0,L", stringCount = GetCountOfStrings(address)) +
+                $"^FH^FD{address}^FS" +
                 $"^FO20,870^FH^FDМного^FS" +
                 $"^FO20,890^FH^FDВпечатлений?^FS" +
                 $"^FO20,910^FH^FDОставьте отзыв:^FS" +

@@ -15,10 +15,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         {
             this.InitializeComponent();
 
-            if (IsCheck == true)
-                this.CheckPrintingPrice.IsChecked = true;
-            else
-                this.CheckPrintingPrice.IsChecked = false;
+            this.CheckPrintingPrice.IsChecked = IsCheck;
         }
 
         private void CheckPrintingPrice_Checked(object sender, RoutedEventArgs e)

@@ -94,14 +94,12 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
         private void BackButtonClick(object sender, RoutedEventArgs e)
         {
             Close();
-            var btn = (Button)e.OriginalSource;
 
             UiDispatcher.DispatcherCallback(
                 () =>
             {
                 _allDocs = new AllDocuments(_viewManager, sender, e, _isSendedDoc) { Topmost = true };
                 _allDocs.ShowDialog();
-                return;
             }
             );
         }
