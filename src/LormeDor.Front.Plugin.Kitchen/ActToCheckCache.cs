@@ -12,14 +12,14 @@ namespace LormeDor.Front.Plugin.Kitchen
         private readonly string _cacheFilePath = Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(),
             fileName);
 
-        public SerializableCache<ActCodeCache> Instanse { get; set; }
+        public SerializableCache<ActCodeCache> Instance { get; set; }
 
 
         public ActToCheckCache()
         {
             try
             {
-                Instanse = new SerializableCache<ActCodeCache>(_cacheFilePath);
+                Instance = new SerializableCache<ActCodeCache>(_cacheFilePath);
             }
             catch (Exception e)
             {
@@ -32,7 +32,7 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             try
             {
-                Instanse.AddOrUpdate(guid, number);
+                Instance.AddOrUpdate(guid, number);
             }
             catch (Exception e)
             {
@@ -43,7 +43,7 @@ namespace LormeDor.Front.Plugin.Kitchen
 
         public void DeleteAct()
         {
-            Instanse.Clear();
+            Instance.Clear();
         }
     }
 }

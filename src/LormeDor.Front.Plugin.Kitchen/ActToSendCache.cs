@@ -13,13 +13,13 @@ namespace LormeDor.Front.Plugin.Kitchen
         private readonly string _cacheFilePath = Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(),
             fileName);
 
-        public SerializableCache<NewActCache> Instanse { get; set; }
+        public SerializableCache<NewActCache> Instance { get; set; }
 
         public ActToSendCache()
         {
             try
             {
-                Instanse = new SerializableCache<NewActCache>(_cacheFilePath);
+                Instance = new SerializableCache<NewActCache>(_cacheFilePath);
             }
             catch (Exception e)
             {
@@ -32,7 +32,7 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             try
             {
-                Instanse.AddOrUpdate(guid, newActCache);
+                Instance.AddOrUpdate(guid, newActCache);
             }
             catch (Exception e)
             {
@@ -41,21 +41,21 @@ namespace LormeDor.Front.Plugin.Kitchen
         }
 
 
-        public void DeleteAct(Guid cacheGuide)
+        public void DeleteAct(Guid cacheGuid)
         {
-            Instanse.Delete(cacheGuide);
+            Instance.Delete(cacheGuid);
         }
 
         public void DeleteAllAct()
         {
-            Instanse.Clear();
+            Instance.Clear();
         }
 
         public NewActCache CheckAct(Guid num)
         {
             try
             {
-                if (Instanse.TryGetById(num, out var actCode))
+                if (Instance.TryGetById(num, out var actCode))
                 {
                     return actCode;
                 }

@@ -99,7 +99,7 @@ namespace LormeDor.Front.Plugin.Kitchen
             return result;
         }
 
-        public List<ConceptionModel> GetAccountConception()
+        public List<ConceptionModel> GetConceptions()
         {
             PluginContext.Log.Info("Getting account entities");
 
@@ -114,7 +114,7 @@ namespace LormeDor.Front.Plugin.Kitchen
 
             if (!response.IsSuccessStatusCode)
             {
-                throw new IikoApiClientException(string.Format("Unable to GetAccountConception\nResposeCode: '{0}'; Reason: {1}; Content: {2}.", response.StatusCode, response.ReasonPhrase, content));
+                throw new IikoApiClientException(string.Format("Unable to GetConceptions\nResposeCode: '{0}'; Reason: {1}; Content: {2}.", response.StatusCode, response.ReasonPhrase, content));
             }
 
             return result;
@@ -175,8 +175,8 @@ namespace LormeDor.Front.Plugin.Kitchen
                 }
 
                 var result = response.Content.ReadAsStreamAsync().Result;
-                var serializer1 = new XmlSerializer(typeof(DocumentValidationResult));
-                var resultOne = (DocumentValidationResult)serializer1.Deserialize(result);
+                var resultSerializer = new XmlSerializer(typeof(DocumentValidationResult));
+                var resultOne = (DocumentValidationResult)resultSerializer.Deserialize(result);
                 Logout();
 
                 return resultOne;

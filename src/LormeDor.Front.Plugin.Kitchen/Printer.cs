@@ -86,7 +86,7 @@ namespace LormeDor.Front.Plugin.Kitchen
             Timer.StartCheckPrintersStatusTimer();
         }
 
-        public static bool СheckPrinterAvailability(string ip)
+        public static bool CheckPrinterAvailability(string ip)
         {
             var result = true;
             Connection connection = null;
@@ -114,7 +114,7 @@ namespace LormeDor.Front.Plugin.Kitchen
             {
                 if (Ips.TryGetValue(type, out var productPrinterIp))
                 {
-                    if (СheckPrinterAvailability(productPrinterIp))
+                    if (CheckPrinterAvailability(productPrinterIp))
                     {
                         SendZplOverTcp(zplData, productPrinterIp);
                     }

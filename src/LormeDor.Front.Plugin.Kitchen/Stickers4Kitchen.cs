@@ -64,9 +64,9 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             PluginContext.Log.Info("Delete acts");
             var cache = new ActToCheckCache();
-            cache.Instanse.Clear();
+            cache.Instance.Clear();
             var send = new ActToSendCache();
-            send.Instanse.Clear();
+            send.Instance.Clear();
         }
 
         private void OpenDoc(ValueTuple<IViewManager, IReceiptPrinter> obj)
@@ -125,7 +125,7 @@ namespace LormeDor.Front.Plugin.Kitchen
                     log.Append("Id: ").Append(inventoryAssetsAccount.Id).Append(", Name: ").Append(inventoryAssetsAccount.Name).AppendLine(".");
                 }
 
-                var conception = IikoApiClient.Instance.GetAccountConception();
+                var conception = IikoApiClient.Instance.GetConceptions();
 
                 log.AppendLine("\nConception:");
                 foreach (var item in conception)

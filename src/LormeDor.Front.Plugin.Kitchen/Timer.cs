@@ -27,7 +27,7 @@ namespace LormeDor.Front.Plugin.Kitchen
             {
                 string Status = "ALIVE";
 
-                if (Printer.СheckPrinterAvailability(p.Value))
+                if (Printer.CheckPrinterAvailability(p.Value))
                 {
                     if (Printer.UnavailablePrinters.Contains(p.Value))
                     {

@@ -39,14 +39,14 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         if (!documentNum.Any(d => d == result.DocumentNum))
                         {
                             documentNum.Add(result.DocumentNum);
-                            var curAct = act.Instanse.Items.FirstOrDefault(x => x.Code == result.DocumentNum);
+                            var curAct = act.Instance.Items.FirstOrDefault(x => x.Code == result.DocumentNum);
                             if (curAct != null)
                             {
                                 documentIds.Add(curAct.GuidCache);
                             }
                         }
                     }
-                    foreach (var actCache in actToSend.Instanse.Items)
+                    foreach (var actCache in actToSend.Instance.Items)
                     {
                         try
                         {

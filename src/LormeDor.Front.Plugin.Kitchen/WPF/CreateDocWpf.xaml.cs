@@ -33,7 +33,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 
 		private readonly HierarchicalMenu _hierarchicalMenu = PluginContext.Operations.GetHierarchicalMenu();
 
-		private readonly Guid _cacheGuide = Guid.NewGuid();
+		private readonly Guid _cacheGuid = Guid.NewGuid();
 
 		private List<LormeDor.Front.Plugin.Kitchen.Models.MenuItem> _menuItems;
 
@@ -47,7 +47,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 			{
 				if (!string.IsNullOrEmpty(docNumber))
 				{
-					_cacheGuide = new Guid(docNumber);
+					_cacheGuid = new Guid(docNumber);
 				}
 				_viewManager = vm;
 				InitializeComponent();
@@ -338,8 +338,8 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 					var actCache = new ActToCheckCache();
 					if (result.Valid)
 					{
-						var actCode = new ActCodeCache { Code = result.DocumentNumber, GuidCache = _cacheGuide };
-						actCache.CheckAndAdd(actCode, _cacheGuide);
+						var actCode = new ActCodeCache { Code = result.DocumentNumber, GuidCache = _cacheGuid };
+						actCache.CheckAndAdd(actCode, _cacheGuid);
 						PluginContext.Operations.AddNotificationMessage("Документ отправлен на сервер", "Kitchen", null);
 						Close();
 					}
@@ -376,10 +376,10 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 				var newAct = new NewActCache
 				{
 					Products = products,
-					GuidCache = _cacheGuide,
+					GuidCache = _cacheGuid,
 					SendDateTime = DateTime.Now.ToString("yyyy.MM.dd")
 				};
-				actCache.CheckAndAdd(newAct, _cacheGuide);
+				actCache.CheckAndAdd(newAct, _cacheGuid);
 				PluginContext.Operations.AddNotificationMessage("Документ сохранен", "Kitchen", null);
 				return;
 			}
