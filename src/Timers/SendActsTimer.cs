@@ -65,14 +65,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
         {
             try
             {
-                var productionDocument = ApiClient.Instance.ProductionDocument(notSendedAct.ProductionDocument);
-                if(productionDocument == null) throw new Exception("Error send production document.");
-                if (!productionDocument.Valid)
+                var validationResult = ApiClient.Instance.ProductionDocument(notSendedAct.ProductionDocument);
+                if(validationResult == null) throw new Exception("Error send production document.");
+                if (!validationResult.Valid)
                 {
                     return false;
                 }
                 var cacheItem = new ActCodeCache();
-                cacheItem.Code = productionDocument.DocumentNumber;
+                cacheItem.Code = validationResult.DocumentNumber;
                 cacheItem.GuidCache = notSendedAct.CacheGuid;
                 var guid = Guid.Parse(notSendedAct.CacheGuid);
                 ActsToCheckColl.CheckAndAdd(cacheItem, guid); //Add to cache
