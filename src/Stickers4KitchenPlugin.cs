@@ -141,6 +141,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen
         {
             if (args.ExceptionObject is AggregateException aggregateException)
                 aggregateException.Handle(AggregateExceptionHandler);
+            else
+                PluginContext.Log.Error($"{args.ExceptionObject}");
         }
 
         private static void UnhandledTaskExceptionHandler(object sender, UnobservedTaskExceptionEventArgs args)

@@ -4,6 +4,7 @@ using System.Linq;
 using LormeDor.Plugins.Stickers4Kitchen;
 using LormeDor.Plugins.Stickers4Kitchen.Api;
 using LormeDor.Plugins.Stickers4Kitchen.DB;
+using LormeDor.Plugins.Stickers4Kitchen.Exceptions;
 using LormeDor.Plugins.Stickers4Kitchen.Handlers;
 using LormeDor.Plugins.Stickers4Kitchen.Helpers;
 using LormeDor.Plugins.Stickers4Kitchen.Models;
@@ -119,6 +120,7 @@ namespace Stickers4Kitchen.Tests
                 PluginContext.Operations.Messages.Clear();
                 Assert.Null(ApiClient.Instance.GetStoreReport());
                 Assert.Contains("Неверный логин или пароль", PluginContext.Operations.Messages);
+                Assert.Throws<IikoApiClientException>(() => ApiClient.Instance.ProductionDocument(Document(TestHost.Soup)));
             }
             finally
             {

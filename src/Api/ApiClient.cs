@@ -70,7 +70,9 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             }
             catch (AggregateException e)
             {
-                if (Stickers4KitchenPlugin.IsOfflineMode || e.IsNetworkError() == false)
+                if (e.IsNetworkError() == false)
+                    throw;
+                if (Stickers4KitchenPlugin.IsOfflineMode)
                     return;
 
                 Stickers4KitchenPlugin.IsOfflineMode = true;
@@ -83,6 +85,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
             catch (Exception e)
             {
                 PluginContext.Log.Error($"{e}");
+                throw;
             }
         }
 
@@ -137,14 +140,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
 
             Logout();
 
-            var entity = JsonConvert.DeserializeObject<List<AccountEntity>>(responseJson);
-
             if (accountsResponse.IsSuccessStatusCode == false)
             {
                 throw new IikoApiClientException(
                     $"Unable to get account entities\n" +
                     $"ResposeCode: '{accountsResponse.StatusCode}'; Reason: {accountsResponse.ReasonPhrase}; Content: {responseJson}.");
             }
+
+            var entity = JsonConvert.DeserializeObject<List<AccountEntity>>(responseJson);
 
             return entity;
         }
@@ -162,14 +165,14 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
 
             Logout();
 
-            var entity = JsonConvert.DeserializeObject<List<ConceptionModel>>(responseJson);
-
             if (conceptionsResponse.IsSuccessStatusCode == false)
             {
                 throw new IikoApiClientException(
                     $"Unable to GetConceptions\n" +
                     $"ResposeCode: '{conceptionsResponse.StatusCode}'; Reason: {conceptionsResponse.ReasonPhrase}; Content: {responseJson}.");
             }
+
+            var entity = JsonConvert.DeserializeObject<List<ConceptionModel>>(responseJson);
 
             return entity;
         }
@@ -184,7 +187,6 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
 
             var responseJson = pricesResponse.Content.ReadAsStringAsync().Result;
             Logout();
-            var entity = JsonConvert.DeserializeObject<ProductsResponse>(responseJson);
 
             if (pricesResponse.IsSuccessStatusCode == false)
             {
@@ -192,6 +194,8 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Api
                     $"Unable to GetProducts\n" +
                     $"ResponseCode: '{pricesResponse.StatusCode}'; Reason: {pricesResponse.ReasonPhrase}; Content: {responseJson}.");
             }
+
+            var entity = JsonConvert.DeserializeObject<ProductsResponse>(responseJson);
 
             if (string.Equals(entity.Result, "SUCCESS", StringComparison.OrdinalIgnoreCase))
             {

@@ -276,16 +276,16 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Labels
             var foodstuffIndex = description.IndexOf("Пищевая ценность");
 
             var (compoundStartPosition, compoundLength) = (storageConditionsIndex == -1 || storageConditionsIndex < compoundIndex)
-                                                            ? (foodstuffIndex == -1 || foodstuffIndex < compoundIndex ? (compoundIndex, description.Length - 1 - compoundIndex) : (compoundIndex, foodstuffIndex - compoundIndex))
-                                                            : (compoundIndex, storageConditionsIndex - compoundIndex);
+                                                            ? (foodstuffIndex == -1 || foodstuffIndex < compoundIndex ? (compoundIndex, description.Length - compoundIndex) : (compoundIndex, foodstuffIndex - compoundIndex))
+                                                            : (compoundIndex, (foodstuffIndex > compoundIndex && foodstuffIndex < storageConditionsIndex ? foodstuffIndex : storageConditionsIndex) - compoundIndex);
 
             var (storageConditionsStartPosition, storageConditionsLength) = (compoundIndex == -1 || compoundIndex < storageConditionsIndex)
-                                                                            ? (foodstuffIndex == -1 || foodstuffIndex < storageConditionsIndex ? (storageConditionsIndex, description.Length - 1 - storageConditionsIndex) : (storageConditionsIndex, foodstuffIndex - storageConditionsIndex))
-                                                                            : (storageConditionsIndex, compoundIndex - storageConditionsIndex);
+                                                                            ? (foodstuffIndex == -1 || foodstuffIndex < storageConditionsIndex ? (storageConditionsIndex, description.Length - storageConditionsIndex) : (storageConditionsIndex, foodstuffIndex - storageConditionsIndex))
+                                                                            : (storageConditionsIndex, (foodstuffIndex > storageConditionsIndex && foodstuffIndex < compoundIndex ? foodstuffIndex : compoundIndex) - storageConditionsIndex);
 
             var (foodstuffStartPosition, foodstuffLength) = (storageConditionsIndex == -1 || storageConditionsIndex < foodstuffIndex)
-                                                                                  ? (compoundIndex == -1 || compoundIndex < foodstuffIndex ? (foodstuffIndex, description.Length - 1 - foodstuffIndex) : (foodstuffIndex, compoundIndex - foodstuffIndex))
-                                                                                  : (foodstuffIndex, storageConditionsIndex - foodstuffIndex);
+                                                                                  ? (compoundIndex == -1 || compoundIndex < foodstuffIndex ? (foodstuffIndex, description.Length - foodstuffIndex) : (foodstuffIndex, compoundIndex - foodstuffIndex))
+                                                                                  : (foodstuffIndex, (compoundIndex > foodstuffIndex && compoundIndex < storageConditionsIndex ? compoundIndex : storageConditionsIndex) - foodstuffIndex);
 
             var storageConditions = storageConditionsIndex != -1
                 ? description.Substring(storageConditionsStartPosition, storageConditionsLength) + "\n"

@@ -43,7 +43,7 @@ namespace LormeDor.Front.Plugin.Kitchen
 
         public void DeleteAct()
         {
-            Instance.Clear();
+            Instance?.Clear();
         }
     }
 }

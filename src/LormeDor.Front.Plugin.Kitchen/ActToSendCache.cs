@@ -43,12 +43,12 @@ namespace LormeDor.Front.Plugin.Kitchen
 
         public void DeleteAct(Guid cacheGuid)
         {
-            Instance.Delete(cacheGuid);
+            Instance?.Delete(cacheGuid);
         }
 
         public void DeleteAllAct()
         {
-            Instance.Clear();
+            Instance?.Clear();
         }
 
         public NewActCache CheckAct(Guid num)

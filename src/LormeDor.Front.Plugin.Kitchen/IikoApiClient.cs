@@ -56,6 +56,7 @@ namespace LormeDor.Front.Plugin.Kitchen
             catch (Exception e)
             {
                 PluginContext.Log.Error($"{e}");
+                throw;
             }
         }
 
@@ -89,12 +90,12 @@ namespace LormeDor.Front.Plugin.Kitchen
 
             Logout();
 
-            var result = JsonConvert.DeserializeObject<List<AccountEntity>>((string)content);
-
             if (!response.IsSuccessStatusCode)
             {
                 throw new IikoApiClientException(string.Format("Unable to get account entities\nResposeCode: '{0}'; Reason: {1}; Content: {2}.", response.StatusCode, response.ReasonPhrase, content));
             }
+
+            var result = JsonConvert.DeserializeObject<List<AccountEntity>>((string)content);
 
             return result;
         }
@@ -110,12 +111,12 @@ namespace LormeDor.Front.Plugin.Kitchen
             PluginContext.Log.Info(content ?? "");
             Logout();
 
-            var result = JsonConvert.DeserializeObject<List<ConceptionModel>>((string)content);
-
             if (!response.IsSuccessStatusCode)
             {
                 throw new IikoApiClientException(string.Format("Unable to GetConceptions\nResposeCode: '{0}'; Reason: {1}; Content: {2}.", response.StatusCode, response.ReasonPhrase, content));
             }
+
+            var result = JsonConvert.DeserializeObject<List<ConceptionModel>>((string)content);
 
             return result;
         }
@@ -131,13 +132,13 @@ namespace LormeDor.Front.Plugin.Kitchen
             var content = response.Content.ReadAsStringAsync().Result;
             Logout();
 
-            var result = JsonConvert.DeserializeObject<ProductsResponse>((string)content);
-
             if (!response.IsSuccessStatusCode)
             {
                 throw new IikoApiClientException(string.Format("Unable to GetProducts\nResponseCode: '{0}'; Reason: {1}; Content: {2}.", response.StatusCode, response.ReasonPhrase,
                     content));
             }
+
+            var result = JsonConvert.DeserializeObject<ProductsResponse>((string)content);
 
             if (string.Equals(result.Result, "SUCCESS", StringComparison.OrdinalIgnoreCase))
             {

@@ -64,9 +64,9 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             PluginContext.Log.Info("Delete acts");
             var cache = new ActToCheckCache();
-            cache.Instance.Clear();
+            cache.Instance?.Clear();
             var send = new ActToSendCache();
-            send.Instance.Clear();
+            send.Instance?.Clear();
         }
 
         private void OpenDoc(ValueTuple<IViewManager, IReceiptPrinter> obj)
@@ -148,6 +148,7 @@ namespace LormeDor.Front.Plugin.Kitchen
                 (args.ExceptionObject as AggregateException).Handle(AggregateExceptionHandler);
                 return;
             }
+            PluginContext.Log.Error($"{args.ExceptionObject}");
         }
 
         private static void UnhandledTaskExceptionHandler(object sender, UnobservedTaskExceptionEventArgs args)

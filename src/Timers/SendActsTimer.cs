@@ -12,7 +12,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
     internal class SendActsTimer: IDisposable
     {
         #region Fields
-        private static bool _processIsFree = true;
+        private static int _processIsFree = 1;
         private static TimeSpan _timeOut = Settings.Default.SendTime;
         private static Timer _sendActsTimer;
         #endregion
@@ -33,8 +33,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
         {
             try
             {
-                if (!_processIsFree) return;
-                _processIsFree = false;
+                if (Interlocked.Exchange(ref _processIsFree, 0) == 0) return;
                 var acts = NotSendedActsColl.GetAll();
                 var sendedCount = 0;
                 foreach (var act in acts)
@@ -51,11 +50,11 @@ namespace LormeDor.Plugins.Stickers4Kitchen.Timers
                     Stickers4KitchenPlugin.ConnectFailed = false;
                     PluginContext.Operations.AddNotificationMessage("Плагин перешел в онлайн режим. Связь восстановлена. Документы отправлены на сервер.", "Kitchen");
                 }
-                _processIsFree = true;
+                _processIsFree = 1;
             }
             catch (Exception e)
             {
-                _processIsFree = true;
+                _processIsFree = 1;
                 PluginContext.Operations.AddErrorMessage("Ошибка, при попытке отправить не отправленные документы.", "Kitchen");
                 PluginContext.Log.Error($"{e}");
             }

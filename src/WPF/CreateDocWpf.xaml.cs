@@ -291,7 +291,10 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
                 var validationResult = Api.ApiClient.Instance.ProductionDocument(document)
                                        ?? throw new Exception("Error send production document.");
                 if (!validationResult.Valid)
+                {
+                    PluginContext.Operations.AddErrorMessage("Документ не отправлен", "Kitchen");
                     return;
+                }
 
                 DB.ActsToCheckColl.CheckAndAdd(new ActCodeCache
                 {
@@ -398,6 +401,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
                     foreach (var button in _allButtons)
                         productGrid.Children.Remove(button);
+                    _allButtons.Clear();
 
                     GenerateButtons(children);
                     BackButton.IsEnabled = true;
@@ -459,6 +463,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
             foreach (var button in _allButtons)
                 productGrid.Children.Remove(button);
+            _allButtons.Clear();
 
             if (string.IsNullOrEmpty(searchBox.Text.ToLower()))
             {
@@ -525,6 +530,7 @@ namespace LormeDor.Plugins.Stickers4Kitchen.WPF
 
             foreach (var button in _allButtons)
                 productGrid.Children.Remove(button);
+            _allButtons.Clear();
 
             var items = new List<MenuItem>();
             var parentGroup = PluginContext.Operations.TryGetParentByProductGroup(currentGroup);

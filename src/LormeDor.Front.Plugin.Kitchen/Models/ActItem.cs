@@ -100,7 +100,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Models
         internal void Change()
         {
             this.OnPropertyChanged("Name");
-            this.OnPropertyChanged("ShelfLive");
+            this.OnPropertyChanged("ShelfLife");
             this.OnPropertyChanged("Price");
             this.OnPropertyChanged("Amount");
             this.OnPropertyChanged("Quantity");

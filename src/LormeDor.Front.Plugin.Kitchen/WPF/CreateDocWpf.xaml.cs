@@ -200,6 +200,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 			catch (Exception ex)
 			{
 				PluginContext.Log.Error(string.Format("Got {0} in {1}", ex.GetType(), nameof(GetActiveByRestaurantSectionProducts)), ex);
+				PluginContext.Operations.AddErrorMessage("Не удалось получить продукты с сервера", "Kitchen", null);
 				return new List<IProduct>();
 			}
 		}
@@ -343,6 +344,10 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 						PluginContext.Operations.AddNotificationMessage("Документ отправлен на сервер", "Kitchen", null);
 						Close();
 					}
+					else
+					{
+						PluginContext.Operations.AddErrorMessage("Документ не отправлен", "Kitchen", null);
+					}
 				}
 				else
 				{
@@ -420,6 +425,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 			{
 				productGrid.Children.Remove(button);
 			}
+			_allButtons.Clear();
 			if (string.IsNullOrEmpty(searchBox.Text.ToLower()))
 			{
 				FillMenuHierarchical();
@@ -494,6 +500,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
 			{
 				productGrid.Children.Remove(button);
 			}
+			_allButtons.Clear();
 
 			var items = new List<MenuItem>();
 			IProductGroup parentGroup = PluginContext.Operations.TryGetParentByProductGroup(parent);
